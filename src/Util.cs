@@ -575,7 +575,7 @@ namespace Usb_can
         /// <summary>
         /// 串口升级
         /// </summary>
-        public static double package_size = 128;
+        public static int package_size = 128;
 
         public static int baud_upg = 115200;
 
