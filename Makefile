@@ -5,6 +5,7 @@ STUBS := $(CURDIR)/stubs
 # after a failed upgrade) under its default preemptive suspend; hybrid suspend aborts it safely.
 STUB_ENV := MONO_THREADS_SUSPEND=hybrid LD_PRELOAD=$(STUBS)/build/libptyioctl.so LD_LIBRARY_PATH=$(STUBS)/build
 PORT ?= /tmp/ttyUSBCAN0
+BOOTLOADER_OPTIONS ?=
 
 .PHONY: build test run
 
@@ -19,7 +20,7 @@ test: build
 
 # The settings file is written to the working folder, stubs/build.
 run: build
-	cd stubs/build && { python3 ../bootloader.py $(PORT) flash.bin & \
+	cd stubs/build && { python3 ../bootloader.py $(PORT) flash.bin $(BOOTLOADER_OPTIONS) & \
 	echo "串口号: $(PORT)"; \
 	$(STUB_ENV) SETUPAPI_DEVICES=$(STUBS)/devices.txt mono ../../src/bin/Debug/net48/Usb_can.exe; \
 	kill $$!; }
