@@ -30,6 +30,10 @@ def reply(cmd, payload=b""):
     return bytes(data)
 
 
+def valid(frame):
+    return frame.endswith(b"E.") and sum(frame[:-3]) & 0xFF == frame[-3]
+
+
 def main():
     parser = argparse.ArgumentParser(description="Serial bootloader stand-in on a pseudo-terminal.")
     parser.add_argument("port", help="path at which the port is linked, typed into 串口号")
@@ -63,12 +67,12 @@ def main():
         if cmd in FIXED_LEN_CMDS:
             frame = bytes(buf[:23])
             del buf[:23]
-        elif buf.endswith(b"E.") and sum(buf[:-3]) & 0xFF == buf[-3]:
+        elif valid(buf):
             frame = bytes(buf)
             buf.clear()
         else:
             continue
-        if frame[-2:] != b"E." or sum(frame[:-3]) & 0xFF != frame[-3]:
+        if not valid(frame):
             continue
 
         if cmd == 0x19:
