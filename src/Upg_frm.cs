@@ -71,8 +71,8 @@ namespace Usb_can
         SerialPort serial_ = new SerialPort();
 
         /// <summary>
-        /// Single outgoing buffer reused by every step; its 1024 bytes cap package_size at 1015,
-        /// because a data frame takes package_size + 9 bytes.
+        /// Single outgoing buffer reused by every step; it starts at 1024 bytes, and send_upg_data
+        /// enlarges it when a data frame, package_size + 9 bytes, needs more.
         /// </summary>
         byte[] send_data = new byte[1024];
 
@@ -122,18 +122,21 @@ namespace Usb_can
                 try
                 {
                     //文件流信息
-                    StreamReader sr = new StreamReader(file_p, Encoding.UTF8);
-                    // Each line is split at its first colon into key and value, so later colons
-                    // stay in the value: "can_upg_file_url:C:\fw\a.bin" gives the key
-                    // "can_upg_file_url" and the value "C:\fw\a.bin". A line without a colon, or a
-                    // repeated key, throws and ends the read; the entries added so far are kept.
-                    while ((read_line = sr.ReadLine()) != null)
+                    using (StreamReader sr = new StreamReader(file_p, Encoding.UTF8))
                     {
-                        line = read_line.ToString();
-                        string st = line.Substring(0, line.IndexOf(":"));
-                        config_dic.Add(line.Substring(0, line.IndexOf(":")), line.Substring(line.IndexOf(":") + 1, line.Length - line.IndexOf(":") - 1));
+                        // Each line is split at its first colon into key and value, so later
+                        // colons stay in the value: "can_upg_file_url:C:\fw\a.bin" gives the key
+                        // "can_upg_file_url" and the value "C:\fw\a.bin". A line without a colon,
+                        // or a repeated key, throws and ends the read; the entries added so far
+                        // are kept, and the reader is closed either way.
+                        while ((read_line = sr.ReadLine()) != null)
+                        {
+                            line = read_line.ToString();
+                            string st = line.Substring(0, line.IndexOf(":"));
+                            config_dic.Add(line.Substring(0, line.IndexOf(":")), line.Substring(line.IndexOf(":") + 1, line.Length - line.IndexOf(":") - 1));
+                        }
+                        sr.Close();
                     }
-                    sr.Close();
                 }
                 catch (Exception)
                 {
@@ -696,9 +699,10 @@ namespace Usb_can
 
             UtilParam.cur_uart = cm_serialport.Text;
 
-            // count_baud is set only on the first click; later runs resume the search from the
-            // index where the previous search stopped.
-            if (count_baud == -1)
+            // count_baud is set on the first click and whenever it lies past the end of the list
+            // (after a switch to a fixed baud); other runs resume the search from the index where
+            // the previous search stopped.
+            if (count_baud == -1 || count_baud >= btlist3.Count)
             {
                 bord_seri = int.Parse(btlist3[btlist3.Count - 1]);
                 count_baud = btlist3.Count - 1;
@@ -722,11 +726,12 @@ namespace Usb_can
                 send_d.Abort();
             }
             close_serial();
+            // is_upging is set to 1 here as well as in the worker, so the receive thread that
+            // con_ser starts does not see 0 and exit before the new worker has run.
+            UtilParam.is_upging = 1;
             send_d = new Thread(send_upg_data);
             send_d.Start();
 
-            // The pause gives the new worker time to set UtilParam.is_upging to 1 before con_ser
-            // starts the receive thread, which exits at once if it still sees 0.
             Thread.Sleep(2);
             serial_ = new SerialPort();
             con_ser();
@@ -876,6 +881,10 @@ namespace Usb_can
         /// </summary>
         public void send_upg_data()
         {
+            if (send_data.Length < UtilParam.package_size + 9)
+            {
+                send_data = new byte[UtilParam.package_size + 9];
+            }
             /**** 切换命令 ****/
             send_data[0] = (byte)'h';
             send_data[1] = (byte)':';
@@ -1329,7 +1338,7 @@ namespace Usb_can
                     //开始写入
                     sw.Write(data_set);
                     //清空缓冲区
-                    sw.Close();
+                    sw.Flush();
                     fs.Flush();
                     fs.Close();
                 }

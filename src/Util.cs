@@ -25,12 +25,12 @@ namespace Usb_can
         /// <returns></returns>
         public static string getTime()
         {
-            // With time_format 0 the result is local time, and its hour uses the 12-hour pattern h
-            // with no AM/PM marker, so 03:05 and 15:05 both print as 3:05. AddHours(0) leaves the
-            // value unchanged. Any other time_format gives whole seconds since the Unix epoch.
+            // With time_format 0 the result is local time, and its hour uses the 24-hour pattern
+            // HH, so 03:05 and 15:05 stay apart. AddHours(0) leaves the value unchanged. Any other
+            // time_format gives whole seconds since the Unix epoch.
             if (UtilParam.time_format == 0)
             {
-                return DateTime.Now.AddHours(0).ToString("yyyy/MM/dd h:mm:ss.fff");
+                return DateTime.Now.AddHours(0).ToString("yyyy/MM/dd HH:mm:ss.fff");
             }
             else
             {

@@ -27,8 +27,11 @@ static int device_count;
 /* SP_DEVINFO_DATA comes by value, so the device SetupDiEnumDeviceInfo named last is kept here. */
 static int current_device = -1;
 
-/* Returns handle 1 (a small number, since the caller reads it as a 32-bit int), or -1 when
- * the table cannot be read. */
+/* The handle is the table's address, a pointer as on Windows (beyond 32 bits in a 64-bit
+ * process). */
+#define HANDLE ((intptr_t)devices)
+
+/* Returns the handle, or -1 when the table cannot be read. */
 intptr_t SetupDiGetClassDevs(const void *class_guid, const char *enumerator, intptr_t hwnd_parent, uint32_t flags)
 {
     const char *path = getenv("SETUPAPI_DEVICES");
@@ -57,12 +60,12 @@ intptr_t SetupDiGetClassDevs(const void *class_guid, const char *enumerator, int
         device_count++;
     }
     fclose(f);
-    return 1;
+    return HANDLE;
 }
 
 int SetupDiEnumDeviceInfo(intptr_t set, uint32_t index, SP_DEVINFO_DATA data)
 {
-    if (set != 1 || index >= (uint32_t)device_count)
+    if (set != HANDLE || index >= (uint32_t)device_count)
         return 0;
     current_device = (int)index;
     return 1;
@@ -73,7 +76,7 @@ int SetupDiGetDeviceRegistryProperty(intptr_t set, SP_DEVINFO_DATA data, uint32_
 {
     int field;
 
-    if (set != 1 || current_device < 0 || size == 0)
+    if (set != HANDLE || current_device < 0 || size == 0)
         return 0;
     switch (property) {
     case SPDRP_CLASS: field = 0; break;
@@ -87,7 +90,7 @@ int SetupDiGetDeviceRegistryProperty(intptr_t set, SP_DEVINFO_DATA data, uint32_
 
 int SetupDiDestroyDeviceInfoList(intptr_t set)
 {
-    if (set != 1)
+    if (set != HANDLE)
         return 0;
     device_count = 0;
     current_device = -1;

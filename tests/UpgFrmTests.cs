@@ -90,22 +90,24 @@ namespace Usb_can.Tests
         }
 
         /// <summary>
-        /// A firmware file of 1000 bytes: 8 packets of 128, the last one 104 bytes.
+        /// A firmware file of 1000 bytes unless told otherwise: 8 packets of 128, the last one 104
+        /// bytes.
         /// </summary>
-        byte[] WriteFirmware()
+        byte[] WriteFirmware(int length = 1000)
         {
-            byte[] data = new byte[1000];
+            byte[] data = new byte[length];
             new Random(7).NextBytes(data);
             File.WriteAllBytes(Path.Combine(dir, "fw.bin"), data);
             return data;
         }
 
-        Form Upgrade(string port, bool fixBaud)
+        Form Upgrade(string port, bool fixBaud, string packetSize = "128")
         {
             Form f = Open();
             Ctl<TextBox>(f, "txt_file").Text = Path.Combine(dir, "fw.bin");
             Ctl<ComboBox>(f, "cm_serialport").Text = port;
             Ctl<CheckBox>(f, "cb_fix_baud").Checked = fixBaud;
+            Ctl<TextBox>(f, "txt_page_size").Text = packetSize;
             Ctl<Button>(f, "btn_upg").PerformClick();
             return f;
         }
@@ -132,18 +134,20 @@ namespace Usb_can.Tests
             Assert.Equal(new[] { "0 COM12 USB-CAN 单通道" }, devs.Items.Cast<object>().Select(o => o.ToString()));
         }
 
-        [Fact]
-        public void Upgrade_at_fixed_baud_sends_the_whole_file()
+        [Theory]
+        [InlineData("128", 1000, 8, 24)]
+        [InlineData("1024", 3000, 3, 72)]
+        public void Upgrade_at_fixed_baud_sends_the_whole_file(string packetSize, int length, int packets, int padding)
         {
-            byte[] data = WriteFirmware();
-            Form f = Upgrade(StartBootloader(), true);
+            byte[] data = WriteFirmware(length);
+            Form f = Upgrade(StartBootloader(), true, packetSize);
             Label status = Ctl<Label>(f, "lb_upg_statu");
             Assert.True(Pump(() => status.Text == "升级成功：100%", 20000), status.Text);
             ProgressBar bar = Ctl<ProgressBar>(f, "progressBar_upg");
-            Assert.Equal(8, bar.Maximum);
+            Assert.Equal(packets, bar.Maximum);
             Assert.Equal(bar.Maximum, bar.Value);
             Assert.True(Ctl<Button>(f, "btn_upg").Enabled);
-            Assert.Equal(data.Concat(new byte[24]), File.ReadAllBytes(Path.Combine(dir, "flash.bin")));
+            Assert.Equal(data.Concat(new byte[padding]), File.ReadAllBytes(Path.Combine(dir, "flash.bin")));
         }
 
         [Fact]
@@ -153,6 +157,20 @@ namespace Usb_can.Tests
             Form f = Upgrade(StartBootloader("--baud 115200"), false);
             Label status = Ctl<Label>(f, "lb_upg_statu");
             Assert.True(Pump(() => status.Text == "升级成功：100%", 30000), status.Text);
+        }
+
+        [Fact]
+        public void Fixed_baud_after_a_stopped_search_starts_at_the_fixed_rate()
+        {
+            WriteFirmware();
+            Form f = Upgrade(StartBootloader("--baud 115200"), false);
+            Label status = Ctl<Label>(f, "lb_upg_statu");
+            Pump(() => false, 500);
+            Ctl<Button>(f, "btn_stop").PerformClick();
+            Ctl<CheckBox>(f, "cb_fix_baud").Checked = true;
+            Ctl<Button>(f, "btn_upg").PerformClick();
+            // A stale search index would walk down to the one fixed rate, two tries a step.
+            Assert.True(Pump(() => status.Text == "升级成功：100%", 5000), status.Text);
         }
 
         [Fact]

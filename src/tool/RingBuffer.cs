@@ -88,9 +88,9 @@ namespace Usb_can.tool
         public int get_queue_left_size()
         {
 
-           // Counts the full size as free when empty, but the slot that keeps tail and head apart
-           // is never usable, so size - 1 bytes fit before overwriting starts.
-           return _nSize - ((_nTail-_nHead+ _nSize) % _nSize);
+           // The slot that keeps tail and head apart is never usable, so an empty buffer reports
+           // size - 1 free bytes, as many as fit before overwriting starts.
+           return _nSize - 1 - ((_nTail-_nHead+ _nSize) % _nSize);
         }
 
         /// <summary>

@@ -90,10 +90,10 @@ namespace Usb_can.tool
         public int get_queue_left_size()
         {
 
-           // Size minus bytes stored: head 8 and tail 3 in a size-10 buffer give 10 - 5 = 5. An
-           // empty buffer reports the full size, yet only size - 1 bytes fit before Enqueue begins
-           // overwriting.
-           return _nSize - ((_nTail-_nHead+ _nSize) % _nSize);
+           // Size minus the unused slot minus bytes stored: head 8 and tail 3 in a size-10 buffer
+           // give 10 - 1 - 5 = 4. An empty buffer reports size - 1, as many bytes as fit before
+           // Enqueue begins overwriting.
+           return _nSize - 1 - ((_nTail-_nHead+ _nSize) % _nSize);
         }
 
         public void Ringq_Push(byte nData, ref int tail_temp)

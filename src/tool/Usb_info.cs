@@ -31,7 +31,7 @@ namespace Usb_can.tool
                 // A handle of -1 means the device list could not be built. It is turned into an
                 // exception and then into a null return by the catch below.
                 IntPtr hDevInfo = HardWareLib.SetupDiGetClassDevs(ref gptr_Ports, enumerator, IntPtr.Zero, 6u);
-                bool flag = hDevInfo.ToInt32() == -1;
+                bool flag = hDevInfo.ToInt64() == -1;
                 if (flag)
                 {
                     throw new Exception("没有该类设备");
@@ -81,15 +81,15 @@ namespace Usb_can.tool
                         string port_str = str1.ToString();
                         //正则表达式去匹配括号里的()
                         string patten_csm = "\\(COM\\d{0,10}?\\)$"; //(COM7)
-                        // Each match creates a new entry, so after the loop the slot holds the
-                        // entry from the last match. That is why the port and model names are
-                        // collected in strings and copied in later.
-                        usb_model_c.usb_mode_arr[cnt] = new Usb_Mode();
                         // Matches ( COM, digits and ) at the end of the friendly name. For
                         // example, USB Serial Device (COM7) yields (COM7), which the trim turns
                         // into COM7. A device without this ending is not counted.
                         if (System.Text.RegularExpressions.Regex.IsMatch(port_str, patten_csm, System.Text.RegularExpressions.RegexOptions.IgnoreCase))
                         {
+                            // Each counted port creates a new entry, so after the loop the slot
+                            // holds the entry from the last port. That is why the port and model
+                            // names are collected in strings and copied in later.
+                            usb_model_c.usb_mode_arr[cnt] = new Usb_Mode();
                             port_name = System.Text.RegularExpressions.Regex.Match(port_str, patten_csm, System.Text.RegularExpressions.RegexOptions.IgnoreCase).Value;
 
                             Console.WriteLine("portName>>>" + port_name + ">>" + ck_cnt);
