@@ -468,11 +468,11 @@ namespace Usb_can
                             // During the handshake, the pattern 'h' ':' 'Z' 0x19 anywhere in the
                             // read marks is_upg_m. The UPDATE step needs it before it moves on, so
                             // a reply that only echoes the command byte is not enough.
-                            if (step == 0x19)
+                            if (step == STEP_CFG_A_UPDATE)
                             {
                                 for (int i = 0; i < usb_recv_len - 3; i++)
                                 {
-                                    if (buff[i] == 'h' && buff[i + 1] == ':' && buff[i + 2] == 'Z' && buff[i + 3] == 0x19)
+                                    if (buff[i] == 'h' && buff[i + 1] == ':' && buff[i + 2] == 'Z' && buff[i + 3] == STEP_CFG_A_UPDATE)
                                     {
                                         is_upg_m = true;
                                         break;
@@ -749,7 +749,7 @@ namespace Usb_can
                 // its idle checks and begin the handshake.
                 UtilParam.is_runing_upg = 1;
 
-                step = 25;
+                step = STEP_CFG_A_UPDATE;
 
                 // Packet count is rounded up. For example, a 1000-byte file with 128-byte packets
                 // gives ceil(7.8125) = 8 packets, and the last one carries 104 file bytes.
@@ -857,7 +857,7 @@ namespace Usb_can
         /// Current protocol step; 0xFF means idle. It is written by both the UI thread and the
         /// worker.
         /// </summary>
-        byte step = 0x19;
+        byte step = STEP_CFG_A_UPDATE;
         /// <summary>
         /// Packet index sent in frame bytes 4 and 5; as a ushort it limits a file to 65536 packets,
         /// for example 8,388,608 bytes at 128 bytes per packet.
@@ -889,7 +889,7 @@ namespace Usb_can
             send_data[0] = (byte)'h';
             send_data[1] = (byte)':';
             send_data[2] = (byte)'W';
-            send_data[3] = (byte)0x19;
+            send_data[3] = STEP_CFG_A_UPDATE;
             send_data[20] = 0x00;
             send_data[21] = (byte)'E';
             send_data[22] = (byte)'.';
@@ -908,7 +908,7 @@ namespace Usb_can
 
                 // While in the handshake step, the packet index is reset to 0 on every pass, so a
                 // restarted upgrade always begins at packet 0.
-                if (step == 0x19)
+                if (step == STEP_CFG_A_UPDATE)
                 {
                     firm_cur_num = 0;
                     try
@@ -942,8 +942,8 @@ namespace Usb_can
                             {
 
                                 num = 0;
-                                send_data[2] = 0x57;
-                                send_data[3] = 0x19;
+                                send_data[2] = (byte)'W';
+                                send_data[3] = STEP_CFG_A_UPDATE;
                                 //发送握手帧
                                 send_data[20] = SUM_Check(send_data, 20);
                                 is_upg_m = false;
@@ -997,7 +997,7 @@ namespace Usb_can
                                 serial_.BaudRate = bord_seri;
                                 num = 0;
                                 send_data[2] = (byte)'W';
-                                send_data[3] = (byte)0x1A;
+                                send_data[3] = STEP_CFG_A_CMD_HAND_SHAKE;
                                 send_data[20] = SUM_Check(send_data, 20);
 
                                 if (Send_Data(send_data, 23) != 0)
@@ -1013,7 +1013,7 @@ namespace Usb_can
                         case STEP_CFG_A_CMD_FIRMWARE:
                             {
                                 send_data[2] = (byte)'W';
-                                send_data[3] = (byte)0x1B;
+                                send_data[3] = STEP_CFG_A_CMD_FIRMWARE;
                                 send_data[4] = (byte)(firm_cur_num);
                                 send_data[5] = (byte)(firm_cur_num >> 8);
 
@@ -1058,7 +1058,7 @@ namespace Usb_can
                         case STEP_CFG_A_CMD_LAST_FIRMWARE:
                             {
                                 send_data[2] = (byte)'W';
-                                send_data[3] = (byte)0x1C;
+                                send_data[3] = STEP_CFG_A_CMD_LAST_FIRMWARE;
                                 send_data[4] = (byte)(firm_cur_num);
                                 send_data[5] = (byte)(firm_cur_num >> 8);
 
@@ -1094,7 +1094,7 @@ namespace Usb_can
                         case STEP_CFG_A_CMD_FIRMWARE_SUM:
                             {
                                 send_data[2] = (byte)'R';
-                                send_data[3] = (byte)0x1D;
+                                send_data[3] = STEP_CFG_A_CMD_FIRMWARE_SUM;
                                 send_data[20] = SUM_Check(send_data, 20);
                                 send_data[21] = (byte)'E';
                                 send_data[22] = (byte)'.';
@@ -1142,7 +1142,7 @@ namespace Usb_can
                         case STEP_CFG_A_CMD_FIRMWARE_STATUS:
                             {
                                 send_data[2] = (byte)'W';
-                                send_data[3] = (byte)0x1E;
+                                send_data[3] = STEP_CFG_A_CMD_FIRMWARE_STATUS;
                                 send_data[4] = (byte)0x01;
                                 send_data[20] = SUM_Check(send_data, 20);
                                 send_data[21] = (byte)'E';
@@ -1257,11 +1257,11 @@ namespace Usb_can
             // The wait count depends on step: the handshake and baud-switch steps (0x19, 0x1A) use
             // hank_dtime, packet 0 of the data step gets 1000, and everything else gets 200. Each
             // count is one Util.delayUs(1) call.
-            if (step == 0x19 || step == 0x1a)
+            if (step == STEP_CFG_A_UPDATE || step == STEP_CFG_A_CMD_HAND_SHAKE)
             {
                 usb_cnt = UtilParam.hank_dtime;
             }
-            if (step == 0x1b && firm_cur_num == 0)
+            if (step == STEP_CFG_A_CMD_FIRMWARE && firm_cur_num == 0)
             {
                 usb_cnt = 1000;
             }
