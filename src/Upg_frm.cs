@@ -112,7 +112,6 @@ namespace Usb_can
                 if (!File.Exists(file_p))
                 {
                     FileStream filestream2 = new FileStream(file_p, FileMode.Create, FileAccess.Write);
-                    StreamWriter writer2 = new StreamWriter(filestream2);
                     filestream2.Flush();
                     filestream2.Close();
                 }
@@ -131,8 +130,7 @@ namespace Usb_can
                         // are kept, and the reader is closed either way.
                         while ((read_line = sr.ReadLine()) != null)
                         {
-                            line = read_line.ToString();
-                            string st = line.Substring(0, line.IndexOf(":"));
+                            line = read_line;
                             config_dic.Add(line.Substring(0, line.IndexOf(":")), line.Substring(line.IndexOf(":") + 1, line.Length - line.IndexOf(":") - 1));
                         }
                         sr.Close();
@@ -151,11 +149,11 @@ namespace Usb_can
 
                     config_dic.TryGetValue("package_size", out value);
                     if (value != null)
-                        txt_page_size.Text = value ?? "";
+                        txt_page_size.Text = value;
 
                     config_dic.TryGetValue("baud_upg", out value);
                     if (value != null)
-                        txt_baudupg.Text = value ?? "";
+                        txt_baudupg.Text = value;
 
                     config_dic.TryGetValue("fix_baud", out value);
                     if (value != null)
@@ -173,11 +171,11 @@ namespace Usb_can
                     }
                     config_dic.TryGetValue("hank_dtime", out value);
                     if (value != null)
-                        txt_hank_dtime.Text = value ?? "";
+                        txt_hank_dtime.Text = value;
 
                     config_dic.TryGetValue("serialport", out value);
                     if (value != null)
-                        cm_serialport.Text = value ?? "";
+                        cm_serialport.Text = value;
 
                 }
 
@@ -588,7 +586,7 @@ namespace Usb_can
         public static byte ComputeAdditionChecksum(byte[] data)
         {
             //1字节校验
-            byte data_check = (byte)0;
+            byte data_check = 0;
             foreach (var data_in in data)
             {
                 data_check = (byte)(data_check + data_in);
@@ -604,7 +602,7 @@ namespace Usb_can
             byte cksum = 0x00;
             for (i = 0; i < length; i++)
             {
-                cksum = (byte)(cksum + (byte)data_buff[i]);
+                cksum = (byte)(cksum + data_buff[i]);
             }
 
             return cksum;
@@ -621,7 +619,7 @@ namespace Usb_can
         new DateTime(1970, 1, 1));
             if (send_work != 0)
             {
-                while ((long)((TimeSpan)(DateTime.Now - localTime)).TotalSeconds <= (init_t + 10))
+                while ((long)(DateTime.Now - localTime).TotalSeconds <= (init_t + 10))
                 {
 
                 }
@@ -1021,12 +1019,12 @@ namespace Usb_can
                                 {
                                     send_data[i + 6] = binchar[firm_cur_num * UtilParam.package_size + i];
                                 }
-                                send_data[UtilParam.package_size + 9 - 3] = SUM_Check(send_data, (int)UtilParam.package_size + 9 - 3);//4+数据大小
+                                send_data[UtilParam.package_size + 9 - 3] = SUM_Check(send_data, UtilParam.package_size + 9 - 3);//4+数据大小
                                 send_data[UtilParam.package_size + 9 - 2] = (byte)'E';
                                 send_data[UtilParam.package_size + 9 - 1] = (byte)'.';
                                 num = 0;
 
-                                if (Send_Data(send_data, (int)UtilParam.package_size + 9) != 0)
+                                if (Send_Data(send_data, UtilParam.package_size + 9) != 0)
                                 {
                                     firm_cur_num++;
 
@@ -1042,7 +1040,7 @@ namespace Usb_can
                                         this.Invoke(new Action(() =>
                                         {
 
-                                            progressBar_upg.Value = (int)(firm_cur_num);
+                                            progressBar_upg.Value = firm_cur_num;
                                             // Integer percent: packet 3 of 8 shows 300 / 8 = 37%.
                                             lb_upg_statu.Text = "升级进度：" + (firm_cur_num * 100) / progressBar_upg.Maximum + "%";
                                             lb_upg_statu.ForeColor = Color.Blue;
@@ -1074,12 +1072,12 @@ namespace Usb_can
                                     }
                                     send_data[i + 6] = binchar[firm_cur_num * UtilParam.package_size + i];
                                 }
-                                send_data[UtilParam.package_size + 9 - 3] = SUM_Check(send_data, (int)UtilParam.package_size + 9 - 3);//4+数据大小
+                                send_data[UtilParam.package_size + 9 - 3] = SUM_Check(send_data, UtilParam.package_size + 9 - 3);//4+数据大小
                                 send_data[UtilParam.package_size + 9 - 2] = (byte)'E';
                                 send_data[UtilParam.package_size + 9 - 1] = (byte)'.';
 
 
-                                if (Send_Data(send_data, (int)UtilParam.package_size + 9) != 0)
+                                if (Send_Data(send_data, UtilParam.package_size + 9) != 0)
                                 {
                                     step = STEP_CFG_A_CMD_FIRMWARE_SUM;
 
@@ -1100,15 +1098,13 @@ namespace Usb_can
                                 send_data[22] = (byte)'.';
                                 if (Send_Data(send_data, 23) != 0)
                                 {
-                                    uint n = 0;
-
-                                    n = (byte)back_data[7];
+                                    uint n = back_data[7];
                                     n = (n << 8);
-                                    n = (byte)back_data[6] + n;
+                                    n = back_data[6] + n;
                                     n = (n << 8);
-                                    n = (byte)back_data[5] + n;
+                                    n = back_data[5] + n;
                                     n = (n << 8);
-                                    n = (byte)back_data[4] + n;
+                                    n = back_data[4] + n;
                                     if (n == firm_sum)
                                     {
                                         step = STEP_CFG_A_CMD_FIRMWARE_STATUS;
@@ -1143,7 +1139,7 @@ namespace Usb_can
                             {
                                 send_data[2] = (byte)'W';
                                 send_data[3] = STEP_CFG_A_CMD_FIRMWARE_STATUS;
-                                send_data[4] = (byte)0x01;
+                                send_data[4] = 0x01;
                                 send_data[20] = SUM_Check(send_data, 20);
                                 send_data[21] = (byte)'E';
                                 send_data[22] = (byte)'.';
@@ -1198,7 +1194,7 @@ namespace Usb_can
                                 send_data[3] = ((byte)'R');
                                 send_data[20] = ((byte)'E');
                                 send_data[21] = ((byte)'.');
-                                back_data[16] = (byte)0x00;
+                                back_data[16] = 0x00;
                                 if (Send_Data(send_data, 22) != 0)
                                 {
                                     if (back_data[16] == 0x56)

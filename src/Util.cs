@@ -142,25 +142,15 @@ namespace Usb_can
         }
         public static bool IsHexString(string hexString)
         {
-            bool result;
             // Needs one or more hex digits and nothing else. An empty string, spaces or an 0x
             // prefix give false, even though the key filters above allow those characters.
-            if (Regex.IsMatch(hexString, "^[0-9A-Fa-f]+$"))
-            {
-                result = true;
-            }
-            else
-            {
-                result = false;
-            }
-            return result;
+            return Regex.IsMatch(hexString, "^[0-9A-Fa-f]+$");
         }
 
         public static byte set_bit(byte data, int index, bool flag)
         {
             // Bits are counted from 1 (lowest) to 8 (highest). Any other index throws.
-            bool flag2 = index > 8 || index < 1;
-            if (flag2)
+            if (index > 8 || index < 1)
             {
                 throw new ArgumentOutOfRangeException();
             }
@@ -171,9 +161,9 @@ namespace Usb_can
             if (!flag)
             {
                 // The inverted mask has its high bits set, and the cast back to byte drops them.
-                return (byte)((int)data & ~num);
+                return (byte)(data & ~num);
             }
-            return ((byte)((int)data | num));
+            return (byte)(data | num);
         }
 
         public static void textBox_hex_KeyPress(object sender, KeyPressEventArgs e)
@@ -265,7 +255,7 @@ namespace Usb_can
                 List<string> strs = new List<string>();
                 // The piece count is the length divided by the piece size, rounded up. For
                 // example, 5 characters split by 2 gives 3 pieces: AB, CD and E.
-                int num = Convert.ToInt32(Math.Ceiling((double)str.Length / (1.0 * (double)separatorCharNum)));
+                int num = Convert.ToInt32(Math.Ceiling(str.Length / (1.0 * separatorCharNum)));
                 for (int i = 1; i <= num; i++)
                 {
                     string str2 = str1.Substring(0, (str1.Length > separatorCharNum ? separatorCharNum : str1.Length));

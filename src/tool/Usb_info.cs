@@ -31,8 +31,7 @@ namespace Usb_can.tool
                 // A handle of -1 means the device list could not be built. It is turned into an
                 // exception and then into a null return by the catch below.
                 IntPtr hDevInfo = HardWareLib.SetupDiGetClassDevs(ref gptr_Ports, enumerator, IntPtr.Zero, 6u);
-                bool flag = hDevInfo.ToInt64() == -1;
-                if (flag)
+                if (hDevInfo.ToInt64() == -1)
                 {
                     throw new Exception("没有该类设备");
                 }
