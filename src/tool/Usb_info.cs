@@ -1,10 +1,10 @@
 /*
  * Finds the adapter's serial ports through the SetupDi calls of HardWareLib and records them in
- * the static usb_model_c. init_model replaces that object and calls GetPortNameFormVidPid once per
+ * the static usb_model_c. init_model replaces that object and calls GetPortNameFromVidPid once per
  * entry of vid_arr, passing the entry's position as the result slot. The scan keeps only devices
  * of class Ports whose hardware id contains the vendor id. It takes the COM name from the end of
  * the friendly name and labels each port with the first model whose product id appears in the
- * hardware id. GetPortNameFormVidPid returns null on every path, so results are read from
+ * hardware id. GetPortNameFromVidPid returns null on every path, so results are read from
  * usb_model_c afterwards.
  */
 using System;
@@ -21,16 +21,16 @@ namespace Usb_can.tool
 
         private int[] usb_m = new int[4] { 0, 1, 2, 3 };
 
-        public string GetPortNameFormVidPid(string vid, string pid, int cnt)
+        public string GetPortNameFromVidPid(string vid, string pid, int cnt)
         {
-            Guid gptr_Ports = Guid.Empty;
+            Guid class_guid = Guid.Empty;
             string enumerator = "USB"; //USB   HID
 
             try
             {
                 // A handle of -1 means the device list could not be built. It is turned into an
                 // exception and then into a null return by the catch below.
-                IntPtr hDevInfo = HardWareLib.SetupDiGetClassDevs(ref gptr_Ports, enumerator, IntPtr.Zero, 6u);
+                IntPtr hDevInfo = HardWareLib.SetupDiGetClassDevs(ref class_guid, enumerator, IntPtr.Zero, 6u);
                 if (hDevInfo.ToInt64() == -1)
                 {
                     throw new Exception("没有该类设备");
@@ -43,10 +43,10 @@ namespace Usb_can.tool
                 devInfoData.classGuid = Guid.Empty;
                 devInfoData.reserved = 0u;
 
-                uint num;
+                uint dev_index;
                 // One builder is reused for every property read, so each read replaces the
                 // previous text.
-                System.Text.StringBuilder str1 = new System.Text.StringBuilder(1000);
+                System.Text.StringBuilder prop_buff = new System.Text.StringBuilder(1000);
 
                 int ck_cnt = 0;
                 usb_model_c.usb_mode_arr[cnt] = new Usb_Mode();
@@ -54,42 +54,42 @@ namespace Usb_can.tool
                 string port_num_all = "";
                 string dev_name_all = "";
                 string port_name = "";
-                bool flag1 = false;
+                bool is_model_found = false;
                 string hard_id_str = "";
 
                 // The loop ends when SetupDiEnumDeviceInfo returns false after the last device.
-                for (num = 0u; HardWareLib.SetupDiEnumDeviceInfo(hDevInfo, num, devInfoData); num++)
+                for (dev_index = 0u; HardWareLib.SetupDiEnumDeviceInfo(hDevInfo, dev_index, devInfoData); dev_index++)
                 {
 
-                    HardWareLib.SetupDiGetDeviceRegistryProperty(hDevInfo, devInfoData, (uint)HardWareLib.SPDRP.CLASS, 0u, str1, (uint)str1.Capacity, IntPtr.Zero);
+                    HardWareLib.SetupDiGetDeviceRegistryProperty(hDevInfo, devInfoData, (uint)HardWareLib.SPDRP.CLASS, 0u, prop_buff, (uint)prop_buff.Capacity, IntPtr.Zero);
                     // Class names are compared in lower case, so only serial port devices go on.
-                    if (str1.ToString().ToLower() != "ports")
+                    if (prop_buff.ToString().ToLower() != "ports")
                     {
                         continue;
                     }
 
-                    HardWareLib.SetupDiGetDeviceRegistryProperty(hDevInfo, devInfoData, (uint)HardWareLib.SPDRP.HARDWAREID, 0u, str1, (uint)str1.Capacity, IntPtr.Zero);
+                    HardWareLib.SetupDiGetDeviceRegistryProperty(hDevInfo, devInfoData, (uint)HardWareLib.SPDRP.HARDWAREID, 0u, prop_buff, (uint)prop_buff.Capacity, IntPtr.Zero);
                     // The vendor id only has to appear somewhere in the hardware id, compared
                     // case-insensitively.
-                    if (str1.ToString().ToLower().Contains(vid.ToLower()))   //vid 
+                    if (prop_buff.ToString().ToLower().Contains(vid.ToLower()))   //vid 
                     {
                         //这里获取字符串，然后解析，获取COM串口
-                        hard_id_str = str1.ToString().ToLower();
+                        hard_id_str = prop_buff.ToString().ToLower();
 
-                        HardWareLib.SetupDiGetDeviceRegistryProperty(hDevInfo, devInfoData, (uint)HardWareLib.SPDRP.FRIENDLYNAME, 0u, str1, (uint)str1.Capacity, IntPtr.Zero);
-                        string port_str = str1.ToString();
+                        HardWareLib.SetupDiGetDeviceRegistryProperty(hDevInfo, devInfoData, (uint)HardWareLib.SPDRP.FRIENDLYNAME, 0u, prop_buff, (uint)prop_buff.Capacity, IntPtr.Zero);
+                        string port_str = prop_buff.ToString();
                         //正则表达式去匹配括号里的()
-                        string patten_csm = "\\(COM\\d{0,10}?\\)$"; //(COM7)
+                        string pattern_com = "\\(COM\\d{0,10}?\\)$"; //(COM7)
                         // Matches ( COM, digits and ) at the end of the friendly name. For
                         // example, USB Serial Device (COM7) yields (COM7), which the trim turns
                         // into COM7. A device without this ending is not counted.
-                        if (System.Text.RegularExpressions.Regex.IsMatch(port_str, patten_csm, System.Text.RegularExpressions.RegexOptions.IgnoreCase))
+                        if (System.Text.RegularExpressions.Regex.IsMatch(port_str, pattern_com, System.Text.RegularExpressions.RegexOptions.IgnoreCase))
                         {
                             // Each counted port creates a new entry, so after the loop the slot
                             // holds the entry from the last port. That is why the port and model
                             // names are collected in strings and copied in later.
                             usb_model_c.usb_mode_arr[cnt] = new Usb_Mode();
-                            port_name = System.Text.RegularExpressions.Regex.Match(port_str, patten_csm, System.Text.RegularExpressions.RegexOptions.IgnoreCase).Value;
+                            port_name = System.Text.RegularExpressions.Regex.Match(port_str, pattern_com, System.Text.RegularExpressions.RegexOptions.IgnoreCase).Value;
 
                             Console.WriteLine("portName>>>" + port_name + ">>" + ck_cnt);
                             port_name = port_name.Trim('(', ')');
@@ -97,7 +97,7 @@ namespace Usb_can.tool
                             usb_model_c.usb_mode_arr[cnt].vid = vid;
                             port_num_all += port_name + ",";
 
-                            flag1 = false;
+                            is_model_found = false;
                             // Takes the first product id found in the hardware id. Otherwise the
                             // port gets the fallback label for other devices.
                             for (int i = 0; i < usb_model_c.model_arr_c.Length; i++)
@@ -105,11 +105,11 @@ namespace Usb_can.tool
                                 if (hard_id_str.Contains(usb_model_c.pid_arr_c[i].ToLower()))
                                 {
                                     dev_name_all += usb_model_c.model_arr_c[i] + ",";
-                                    flag1 = true;
+                                    is_model_found = true;
                                     break;
                                 }
                             }
-                            if (!flag1)
+                            if (!is_model_found)
                             {
                                 dev_name_all += "其他设备,";
                                 
@@ -150,7 +150,7 @@ namespace Usb_can.tool
             // Each vendor id is scanned into the usb_mode_arr slot with the same position.
             for (int i = 0; i < usb_model_c.vid_arr.Length; i++)
             {
-                GetPortNameFormVidPid(usb_model_c.vid_arr[i], usb_model_c.pid_arr[i], i);
+                GetPortNameFromVidPid(usb_model_c.vid_arr[i], usb_model_c.pid_arr[i], i);
 
             }
         }
