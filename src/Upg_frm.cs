@@ -35,14 +35,15 @@ namespace Usb_can
         string cm_databit_set_t = "";
         string cm_stopbit_set_t = "";
         /// <summary>
-        /// btlist3 holds the baud rates the handshake tries, indexed from the end downward; btlist4
-        /// keeps the full list so btlist3 can be refilled after it was cut to one fixed rate.
+        /// baud_list holds the baud rates the handshake tries, indexed from the end downward;
+        /// baud_list_all keeps the full list so baud_list can be refilled after it was cut to one
+        /// fixed rate.
         /// </summary>
-        IList<String> btlist3 = new List<String>();
-        IList<String> btlist4 = new List<String>();
+        IList<String> baud_list = new List<String>();
+        IList<String> baud_list_all = new List<String>();
 
         /// <summary>
-        /// Index into btlist3 of the rate being tried; -1 means no upgrade has started yet, so the
+        /// Index into baud_list of the rate being tried; -1 means no upgrade has started yet, so the
         /// first click starts at the last (highest) entry.
         /// </summary>
         int count_baud = -1;
@@ -111,9 +112,9 @@ namespace Usb_can
 
                 if (!File.Exists(file_p))
                 {
-                    FileStream filestream2 = new FileStream(file_p, FileMode.Create, FileAccess.Write);
-                    filestream2.Flush();
-                    filestream2.Close();
+                    FileStream filestream = new FileStream(file_p, FileMode.Create, FileAccess.Write);
+                    filestream.Flush();
+                    filestream.Close();
                 }
                 string line = "";
                 string read_line;
@@ -186,35 +187,35 @@ namespace Usb_can
                 step = 0xFF;
                 // Rates are listed in ascending order, and the search in send_upg_data starts at
                 // the end, so the fastest rate is tried first.
-                btlist3.Add("1200");
-                btlist3.Add("2400");
-                btlist3.Add("4800");
-                btlist3.Add("9600");
-                btlist3.Add("14400");
-                btlist3.Add("19200");
-                btlist3.Add("38400");
-                btlist3.Add("56000");
-                btlist3.Add("57600");
-                btlist3.Add("115200");
-                btlist3.Add("128000");
-                btlist3.Add("230400");
-                btlist3.Add("256000");
-                btlist3.Add("460800");
-                btlist3.Add("512000");
-                btlist3.Add("921600");
-                btlist3.Add("1024000");
-                // btlist4 is a separate copy, so it still has every rate after btn_upg_Click
-                // replaces btlist3 with a one-entry list.
-                foreach (var item in btlist3)
+                baud_list.Add("1200");
+                baud_list.Add("2400");
+                baud_list.Add("4800");
+                baud_list.Add("9600");
+                baud_list.Add("14400");
+                baud_list.Add("19200");
+                baud_list.Add("38400");
+                baud_list.Add("56000");
+                baud_list.Add("57600");
+                baud_list.Add("115200");
+                baud_list.Add("128000");
+                baud_list.Add("230400");
+                baud_list.Add("256000");
+                baud_list.Add("460800");
+                baud_list.Add("512000");
+                baud_list.Add("921600");
+                baud_list.Add("1024000");
+                // baud_list_all is a separate copy, so it still has every rate after btn_upg_Click
+                // replaces baud_list with a one-entry list.
+                foreach (var item in baud_list)
                 {
-                    btlist4.Add(item);
+                    baud_list_all.Add(item);
                 }
 
             }
             catch (Exception er)
             {
                 // Any exception in the constructor lands here and skips the remaining steps; if it
-                // comes before the rate list is filled, btlist3 and btlist4 stay empty.
+                // comes before the rate list is filled, baud_list and baud_list_all stay empty.
                 lb_upg_statu.Text = "加载配置异常" + er.Message;
                 lb_upg_statu.ForeColor = Color.Red;
             }
@@ -336,15 +337,15 @@ namespace Usb_can
             }
             if (model_list.Count > 0)
             {
-                IList<String> model_list2 = new List<String>();
+                IList<String> port_list = new List<String>();
 
                 // The loop bound is model_sum_arr[0], so a model found at another index adds
                 // nothing to this list.
                 for (int i = 0; i < Usb_info.usb_model_c.model_sum_arr[0]; i++)
                 {
-                    model_list2.Add(i + " " + Usb_info.usb_model_c.usb_mode_arr[0].usb_models[i].portName + " " + Usb_info.usb_model_c.usb_mode_arr[0].usb_models[i].devName);
+                    port_list.Add(i + " " + Usb_info.usb_model_c.usb_mode_arr[0].usb_models[i].portName + " " + Usb_info.usb_model_c.usb_mode_arr[0].usb_models[i].devName);
                 }
-                cmb_dev_index.DataSource = model_list2;
+                cmb_dev_index.DataSource = port_list;
             }
             else
             {
@@ -676,18 +677,18 @@ namespace Usb_can
             UtilParam.baud_upg = Convert.ToInt32(txt_baudupg.Text);
             UtilParam.hank_dtime = Convert.ToInt32(txt_hank_dtime.Text);
             // With a fixed baud, the search list is just the upgrade rate. Otherwise the full list
-            // from btlist4 is appended to btlist3, so btlist3 grows by another copy on each
-            // unchecked run.
+            // from baud_list_all is appended to baud_list, so baud_list grows by another copy on
+            // each unchecked run.
             if (cb_fix_baud.Checked)
             {
-                btlist3 = new List<string>();
-                btlist3.Add(txt_baudupg.Text);
+                baud_list = new List<string>();
+                baud_list.Add(txt_baudupg.Text);
             }
             else
             {
-                foreach (var item in btlist4)
+                foreach (var item in baud_list_all)
                 {
-                    btlist3.Add(item);
+                    baud_list.Add(item);
                 }
             }
 
@@ -700,10 +701,10 @@ namespace Usb_can
             // count_baud is set on the first click and whenever it lies past the end of the list
             // (after a switch to a fixed baud); other runs resume the search from the index where
             // the previous search stopped.
-            if (count_baud == -1 || count_baud >= btlist3.Count)
+            if (count_baud == -1 || count_baud >= baud_list.Count)
             {
-                bord_seri = int.Parse(btlist3[btlist3.Count - 1]);
-                count_baud = btlist3.Count - 1;
+                bord_seri = int.Parse(baud_list[baud_list.Count - 1]);
+                count_baud = baud_list.Count - 1;
             }
             lb_upg_statu.Text = "升级中";
             lb_upg_statu.ForeColor = Color.Blue;
@@ -958,7 +959,7 @@ namespace Usb_can
                                         count_baud--;
                                         if (count_baud < 0)
                                         {
-                                            count_baud = btlist3.Count - 1;
+                                            count_baud = baud_list.Count - 1;
                                         }
                                         try_baud_cnt = 0;
                                     }
@@ -966,7 +967,7 @@ namespace Usb_can
                                     {
                                         try_baud_cnt++;
                                     }
-                                    bord_seri = int.Parse(btlist3[count_baud]);
+                                    bord_seri = int.Parse(baud_list[count_baud]);
                                     serial_.BaudRate = bord_seri;
                                 }
                                 else
