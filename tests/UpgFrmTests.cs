@@ -239,6 +239,9 @@ namespace Usb_can.Tests
         public void Browse_picks_a_file_and_sets_the_progress_range()
         {
             WriteFirmware();
+            // Where the folder that Mono's dialog showed last (kept in ~/.mono) is gone, it opens
+            // the desktop folder instead, and warns in a message box if that is missing too.
+            Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", dir);
             Form f = Open();
             Timer timer = new Timer { Interval = 200 };
             timer.Tick += (s, e) =>
