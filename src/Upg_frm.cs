@@ -43,8 +43,8 @@ namespace Usb_can
         IList<String> baud_list_all = new List<String>();
 
         /// <summary>
-        /// Index into baud_list of the rate being tried; -1 means no upgrade has started yet, so the
-        /// first click starts at the last (highest) entry.
+        /// Index into baud_list of the rate being tried; -1 means no upgrade has started yet, so
+        /// the first click starts at the last (highest) entry.
         /// </summary>
         int count_baud = -1;
         /// <summary>
